@@ -279,7 +279,7 @@ namespace BRIRITOR.AutoUpdateClient.WindowClient
             }
 
             notifyIcon1.Visible = false;
-            Application.Exit();
+            Application.ExitThread();
             
             
         }

@@ -349,6 +349,7 @@ namespace SeltaRex
             this.cmdCancel.TabIndex = 1;
             this.cmdCancel.Text = "&Cancel";
             this.cmdCancel.UseVisualStyleBackColor = true;
+            this.cmdCancel.Click += new EventHandler(this.cmdClose_Click);
             this.cboUser.FormattingEnabled = true;
             this.cboUser.Location = new Point(0x76, 0x130);
             this.cboUser.Name = "cboUser";

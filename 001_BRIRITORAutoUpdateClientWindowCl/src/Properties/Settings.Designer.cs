@@ -12,5 +12,13 @@ namespace BRIRITOR.AutoUpdateClient.WindowClient.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:8090/")]
+        public string UpdateServerURL {
+            get {
+                return ((string)(this["UpdateServerURL"]));
+            }
+        }
     }
 }
