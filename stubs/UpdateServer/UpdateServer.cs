@@ -44,11 +44,6 @@ namespace BRIRITOR.AutoUpdateServerStub
             lock (_Eligible) _Eligible.Add(sno);
         }
 
-        public void Stop()
-        {
-            _Listener.Close();
-        }
-
         private void Serve()
         {
             while (_Listener.IsListening)
