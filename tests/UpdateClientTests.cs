@@ -36,6 +36,8 @@ namespace BRIRITOR.Tests
             Assert.False(compiled.Errors.HasErrors);
             Server = new UpdateServer("http://localhost:8090/", Path.Combine(Root, "server"));
             Server.MarkEligible("SNO-PAID");
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Form1).Assembly.Location), "BRIRITOROnlineUpdate.ico"),
+                Application.StartupPath + "\\BRIRITOROnlineUpdate.ico", true);
         }
 
         public UpdateClientTests()
@@ -43,6 +45,7 @@ namespace BRIRITOR.Tests
             File.Delete(Application.StartupPath + "\\UpdateCatalog.xml");
             File.Delete(History);
             File.Delete(RanLog);
+            Directory.SetCurrentDirectory(Root); // started from elsewhere, as an autostart does
         }
 
         /// <summary>
@@ -144,7 +147,8 @@ namespace BRIRITOR.Tests
             Install("P4", "U2");
             Form1 form = Start("SNO-PAID", "P4");
             File.AppendAllText(Path.Combine(Root, "server", "P4", "U3.exe"), "changed");
-            Ui.Call(form, "uxStart_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Checksum Mismatch : Third" },
+                Ui.MessageBoxes(() => Ui.Call(form, "uxStart_Click", null, EventArgs.Empty), texts => texts.Count > 0));
             Ui.Get<Thread>(form, "downloadThread").Join();
             Assert.False(File.Exists(RanLog));
             Assert.False(File.Exists(History));

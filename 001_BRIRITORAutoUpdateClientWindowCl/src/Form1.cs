@@ -79,7 +79,7 @@ namespace BRIRITOR.AutoUpdateClient.WindowClient
             }
 
             notifyIcon1 = new NotifyIcon();
-            notifyIcon1.Icon = new Icon("BRIRITOROnlineUpdate.ico");
+            notifyIcon1.Icon = new Icon(Application.StartupPath + "\\BRIRITOROnlineUpdate.ico");
             
             
             notifyIcon1.Text = "BRIRITOR Auto Updater";
@@ -167,6 +167,10 @@ namespace BRIRITOR.AutoUpdateClient.WindowClient
                 {
                     MessageBox.Show("Download Completed");
                 }
+            }
+            else
+            {
+                MessageBox.Show("Checksum Mismatch : " + downloadInfo.Title);
             }
 
 

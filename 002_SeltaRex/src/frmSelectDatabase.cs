@@ -63,8 +63,10 @@ namespace SeltaRex
 
         private void cmdDir_Click(object sender, EventArgs e)
         {
-            this.folderBrowserDialog1.ShowDialog();
-            this.txtDir.Text = this.folderBrowserDialog1.SelectedPath.ToUpper();
+            if (this.folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+            {
+                this.txtDir.Text = this.folderBrowserDialog1.SelectedPath.ToUpper();
+            }
         }
 
         private void txtDir_Leave(object sender, EventArgs e)
@@ -117,27 +119,32 @@ namespace SeltaRex
             objConn.Open();
             bConnected = (objConn.State == ConnectionState.Open);
 
-            if (bConnected)
+            try
             {
-                cSQLStmt = "select password from user where id = ?";
-
-                OleDbDataAdapter objAdapter = new OleDbDataAdapter();
-                objAdapter.SelectCommand = new OleDbCommand(cSQLStmt, objConn);
-                objAdapter.SelectCommand.Parameters.Add("id", OleDbType.VarChar, 8).Value = cUserName;
-                objAdapter.Fill(objDs);
-
-                if (objDs.Tables[0].Rows.Count > 0)
+                if (bConnected)
                 {
-                    cDBPassword = this.Decrypt(objDs.Tables[0].Rows[0][0].ToString());
+                    cSQLStmt = "select password from user where id = ?";
 
-                    if (cPassword.Trim() == cDBPassword.Trim())
+                    OleDbDataAdapter objAdapter = new OleDbDataAdapter();
+                    objAdapter.SelectCommand = new OleDbCommand(cSQLStmt, objConn);
+                    objAdapter.SelectCommand.Parameters.Add("id", OleDbType.VarChar, 8).Value = cUserName;
+                    objAdapter.Fill(objDs);
+
+                    if (objDs.Tables[0].Rows.Count > 0)
                     {
-                        this.cValidCompanyPath = this.cCompanyPath;
+                        cDBPassword = this.Decrypt(objDs.Tables[0].Rows[0][0].ToString());
+
+                        if (cPassword.Trim() == cDBPassword.Trim())
+                        {
+                            this.cValidCompanyPath = this.cCompanyPath;
+                        }
                     }
                 }
             }
-
-            objConn.Close();
+            finally
+            {
+                objConn.Close();
+            }
         }
 
         private string Decrypt(string cString)
@@ -201,18 +208,23 @@ namespace SeltaRex
             objConn.Open();
             bConnected = (objConn.State == ConnectionState.Open);
 
-            if (bConnected)
+            try
             {
-                cSQLStmt = "select coname, dirname from company order by coname";
+                if (bConnected)
+                {
+                    cSQLStmt = "select coname, dirname from company order by coname";
 
-                OleDbDataAdapter objAdapter = new OleDbDataAdapter();
-                objAdapter.SelectCommand = new OleDbCommand(cSQLStmt, objConn);
-                objAdapter.Fill(objDs);
+                    OleDbDataAdapter objAdapter = new OleDbDataAdapter();
+                    objAdapter.SelectCommand = new OleDbCommand(cSQLStmt, objConn);
+                    objAdapter.Fill(objDs);
 
-                this.grdBox.DataSource = objDs.Tables[0];
-            }            
-
-            objConn.Close();
+                    this.grdBox.DataSource = objDs.Tables[0];
+                }            
+            }
+            finally
+            {
+                objConn.Close();
+            }
         }
 
         private void getUserName()
@@ -230,20 +242,28 @@ namespace SeltaRex
             objConn.Open();
             bConnected = (objConn.State == ConnectionState.Open);
 
-            if (bConnected)
+            try
             {
-                cSQLStmt = "select id from user order by id";
+                if (bConnected)
+                {
+                    cSQLStmt = "select id from user order by id";
 
-                OleDbDataAdapter objAdapter = new OleDbDataAdapter();
-                objAdapter.SelectCommand = new OleDbCommand(cSQLStmt, objConn);
-                objAdapter.Fill(objDs);
+                    OleDbDataAdapter objAdapter = new OleDbDataAdapter();
+                    objAdapter.SelectCommand = new OleDbCommand(cSQLStmt, objConn);
+                    objAdapter.Fill(objDs);
 
-                this.cboUser.DataSource = objDs.Tables[0].DefaultView;
-                this.cboUser.DisplayMember = "id";
-                this.cboUser.SelectedIndex = 0;
+                    this.cboUser.DataSource = objDs.Tables[0].DefaultView;
+                    this.cboUser.DisplayMember = "id";
+                    if (objDs.Tables[0].Rows.Count > 0)
+                    {
+                        this.cboUser.SelectedIndex = 0;
+                    }
+                }
             }
-
-            objConn.Close();
+            finally
+            {
+                objConn.Close();
+            }
         }
 
         private void grdBox_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
