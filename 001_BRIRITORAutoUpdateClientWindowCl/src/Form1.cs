@@ -132,7 +132,7 @@ namespace BRIRITOR.AutoUpdateClient.WindowClient
 
         private void StartDownload()
         {
-            UpdateStatusEntity catalogEntity = (UpdateStatusEntity)appStoreMgr.GetCatalog()[0];
+            UpdateStatusEntity catalogEntity = appStoreMgr.GetCatalog()[0];
             _MessageToShow = DOWNLOADING_MSG + catalogEntity.Description;
             downloadThread = new Thread(Download);
             downloadThread.Start(catalogEntity);

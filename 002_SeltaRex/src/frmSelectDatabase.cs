@@ -149,20 +149,19 @@ namespace SeltaRex
 
         private string Decrypt(string cString)
         {
-            string cNewText = cString;
             string cDecrypted = "";
             char cChar = ' ';
             int i, nNum = 0;
 
-            cChar = cNewText[0];
-            nNum = (int)cChar;
+            cChar = cString[0];
+            nNum = cChar;
 
             if (nNum > 122)
             {
-                for (i = 0; i < cNewText.Length; i++)
+                for (i = 0; i < cString.Length; i++)
                 {
-                    cChar = cNewText[i];
-                    nNum = (int)cChar;
+                    cChar = cString[i];
+                    nNum = cChar;
 
                     nNum -= i;
                     nNum -= 123;
